@@ -1,0 +1,297 @@
+namespace MelbeMex.XmlCommandScripter 
+{
+
+	using System;
+	using System.Xml;
+	using OpenNETCF.Win32;
+
+	/// <summary>
+	/// Applies remove, add and read children to the registry. Other child names are skipped.
+	/// </summary>
+	public class RegistryCommand : XmlScriptableCommand
+	{
+		public RegistryCommand() : base(false)
+		{
+		}
+
+		protected override void processExecute()
+		{
+			foreach(XmlNode node in _node.ChildNodes)
+			{
+
+				RegistryTask task = null;
+				switch(node.Name)
+				{
+					case "remove":
+						task = new RemoveKeyTask();
+						break;
+					case "add":
+						task = new AddKeyTask();
+						break;
+					case "read":
+						task = new ReadKeyTask();
+						break;
+				}
+				if (task != null)
+				{
+					string key = null;
+					XmlAttribute att = node.Attributes["key"];
+					if (att != null)
+						key = att.Value;
+
+					// A missing key aborts the whole command, unlike task errors, which are
+					// swallowed below.
+					if (key == null)
+						throw new XmlScriptableCommandParameterException("key");
+
+					// Any error in a single task is discarded so that the following tasks still
+					// run, even with failOnError set.
+					try
+					{
+						task.Initialise(key);
+						task.Execute(this, node);
+					}
+					catch(Exception)
+					{
+					}
+				}
+			}
+		}
+
+
+		private abstract class RegistryTask
+		{
+			protected string _fullKey;
+			protected RegistryKey _root;
+			protected string _sub;
+
+			public RegistryTask() { }
+
+			/// <summary>
+			/// The text before the first backslash picks the hive. With no backslash, _sub stays
+			/// null and the hive defaults to HKEY_LOCAL_MACHINE. An unknown prefix also falls back
+			/// to HKEY_LOCAL_MACHINE, with the rest as the subkey.
+			/// </summary>
+			public virtual void Initialise(string key)
+			{
+				_fullKey = key;
+
+				// For example, "HKEY_CURRENT_USER\Software\X" gives hive CurrentUser and subkey
+				// "Software\X". "Software\X" gives HKEY_LOCAL_MACHINE with hive name "Software"
+				// and subkey "X".
+				string rootName = "HKEY_LOCAL_MACHINE";
+				int nameEnd = key.IndexOf("\\");
+				if (nameEnd != -1)
+				{
+					rootName = key.Substring(0, nameEnd);
+					_sub = key.Substring(nameEnd+1);
+				}
+
+				_root = Registry.LocalMachine;
+				switch(rootName.ToUpper())
+				{
+					case "HKEY_LOCAL_MACHINE":
+						_root = Registry.LocalMachine;
+						break;
+					case "HKEY_CURRENT_USER":
+						_root = Registry.CurrentUser;
+						break;
+
+					case "HKEY_USERS":
+						_root = Registry.Users;
+						break;
+					case "HKEY_CLASSES_ROOT":
+						_root = Registry.ClassesRoot;
+						break;
+					default:
+						break;
+				}
+			}
+
+
+			public abstract void Execute(RegistryCommand command, XmlNode node);
+		}
+
+		private class RemoveKeyTask : RegistryTask
+		{
+			public RemoveKeyTask() {}
+
+			public override void Execute(RegistryCommand command, XmlNode node)
+			{
+				command.raiseScriptEvent("Deleting SubKey '{0}'", _fullKey);
+				if (!command.Trial)
+					_root.DeleteSubKeyTree(_sub);
+			}
+		}
+
+		private class AddKeyTask : RegistryTask
+		{
+			public AddKeyTask() {}
+
+			public override void Execute(RegistryCommand command, XmlNode node)
+			{
+				// Opens the key or creates it, even in trial mode. A null result skips all values.
+				RegistryKey key = _root.CreateSubKey(_sub, false);
+				if (key == null)
+					return;
+
+				foreach(XmlNode valueNode in node.ChildNodes)
+				{
+					if ((valueNode.NodeType == XmlNodeType.Element && valueNode.Name == "set"))
+						setValueNode(command, valueNode, key);
+				}
+			}
+
+
+			private void setValueNode(RegistryCommand command, XmlNode valueNode, RegistryKey key)
+			{
+				// The kind name is matched ignoring case and defaults to String. The name defaults
+				// to "", which is the key's default value.
+				RegistryValueKind kind = (RegistryValueKind)MelbeMex.Core.EnumHelper.Parse(typeof(RegistryValueKind), MelbeMex.Core.XmlHelper.GetAttribute(valueNode, "kind", RegistryValueKind.String.ToString()), true);
+				string name = MelbeMex.Core.XmlHelper.GetAttribute(valueNode, "name", "");
+
+				object o = null;
+				switch(kind)
+				{
+					case RegistryValueKind.Binary:
+						o = ConvertToBinary(valueNode.InnerText);
+						break;
+					case RegistryValueKind.DWord:
+						o = ConvertToDWORD(valueNode.InnerText);
+						break;
+					case RegistryValueKind.ExpandString:
+					// ExpandString values are also read from child value elements, not from the
+					// node text.
+					case RegistryValueKind.MultiString:
+						o = ConvertToMulitString(valueNode);
+						break;
+					default:
+						o = valueNode.InnerText;
+						break;
+				}
+
+				command.raiseScriptEvent("Adding SubKey '{0}' Value '{1}'", _fullKey, name);
+
+				if (!command.Trial)
+					key.SetValue(name, o, kind);
+			
+			}
+
+			private object ConvertToMulitString(XmlNode node)
+			{
+				System.Collections.ArrayList al = new System.Collections.ArrayList();
+				foreach(XmlNode e in node.ChildNodes)
+				{
+					if ((e.NodeType == XmlNodeType.Element && e.Name == "value"))
+					{
+						al.Add(e.InnerText);
+					}
+				}
+				return (string[])al.ToArray(typeof(string));
+
+			}
+
+			/// <summary>
+			/// The text is read as hex without a prefix. For example, "1F" gives 31.
+			/// </summary>
+			private object ConvertToDWORD(string text)
+			{
+				return int.Parse(text, System.Globalization.NumberStyles.HexNumber, null);
+			}
+
+			/// <summary>
+			/// Comma-separated hex bytes. For example, "0A,FF" gives {10, 255}. Empty text fails to
+			/// parse.
+			/// </summary>
+			private object ConvertToBinary(string text)
+			{
+				string[] s = text.Split(',');
+				byte[] b = new byte[s.Length];
+				for(int i=0; i<b.Length; i++)
+					b[i] = byte.Parse(s[i], System.Globalization.NumberStyles.HexNumber, null);
+				return b;
+			}
+		}
+
+
+		/// <summary>
+		/// This has the same body as AddKeyTask, so "read" also writes values from set children.
+		/// </summary>
+		private class ReadKeyTask : RegistryTask
+		{
+			public ReadKeyTask() {}
+
+			public override void Execute(RegistryCommand command, XmlNode node)
+			{
+				RegistryKey key = _root.CreateSubKey(_sub, false);
+				if (key == null)
+					return;
+
+				foreach(XmlNode valueNode in node.ChildNodes)
+				{
+					if ((valueNode.NodeType == XmlNodeType.Element && valueNode.Name == "set"))
+						setValueNode(command, valueNode, key);
+				}
+			}
+
+
+			private void setValueNode(RegistryCommand command, XmlNode valueNode, RegistryKey key)
+			{
+				RegistryValueKind kind = (RegistryValueKind)MelbeMex.Core.EnumHelper.Parse(typeof(RegistryValueKind), MelbeMex.Core.XmlHelper.GetAttribute(valueNode, "kind", RegistryValueKind.String.ToString()), true);
+				string name = MelbeMex.Core.XmlHelper.GetAttribute(valueNode, "name", "");
+
+				object o = null;
+				switch(kind)
+				{
+					case RegistryValueKind.Binary:
+						o = ConvertToBinary(valueNode.InnerText);
+						break;
+					case RegistryValueKind.DWord:
+						o = ConvertToDWORD(valueNode.InnerText);
+						break;
+					case RegistryValueKind.ExpandString:
+					case RegistryValueKind.MultiString:
+						o = ConvertToMulitString(valueNode);
+						break;
+					default:
+						o = valueNode.InnerText;
+						break;
+				}
+
+				command.raiseScriptEvent("Adding SubKey '{0}' Value '{1}'", _fullKey, name);
+
+				if (!command.Trial)
+					key.SetValue(name, o, kind);
+			
+			}
+
+			private object ConvertToMulitString(XmlNode node)
+			{
+				System.Collections.ArrayList al = new System.Collections.ArrayList();
+				foreach(XmlNode e in node.ChildNodes)
+				{
+					if ((e.NodeType == XmlNodeType.Element && e.Name == "value"))
+					{
+						al.Add(e.InnerText);
+					}
+				}
+				return (string[])al.ToArray(typeof(string));
+
+			}
+
+			private object ConvertToDWORD(string text)
+			{
+				return int.Parse(text, System.Globalization.NumberStyles.HexNumber, null);
+			}
+
+			private object ConvertToBinary(string text)
+			{
+				string[] s = text.Split(',');
+				byte[] b = new byte[s.Length];
+				for(int i=0; i<b.Length; i++)
+					b[i] = byte.Parse(s[i], System.Globalization.NumberStyles.HexNumber, null);
+				return b;
+			}
+		}
+	}
+}
