@@ -135,8 +135,8 @@ namespace MelbeMex.XmlCommandScripter
 				// Default dir to the executable's dir
 				dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
 				// If library is loaded from another dll
-				if (dir.StartsWith (@"file:\"))
-					dir	= dir.Remove(0, 6);
+				if (dir.StartsWith ("file:"))
+					dir	= dir.Remove(0, dir.StartsWith (@"file:\") ? 6 : 5);
 				// The default is cached, so later calls do not recompute it.
 				Args["$CurrentDir"]	= dir;
 			}
