@@ -181,7 +181,7 @@ namespace MelbeMex.XmlCommandScripter.Tests
 			XmlCommandScriptException missing = Assert.Throws<XmlCommandScriptException>(() => Script("<moveFile from='a.txt'/>").Execute());
 			Assert.IsType<XmlScriptableCommandParameterException>(missing.InnerException);
 
-			XmlCommandScript script = Script("<moveFile from='missing.txt' to='b.txt' failOnError='false'/><set name='after' value='ran'/>");
+			XmlCommandScript script = Script("<import name='x' type='No.Such.Command'/><moveFile from='missing.txt' to='b.txt' failOnError='false'/><set name='after' value='ran'/>");
 			script.Execute();
 			Assert.Equal("ran", script.Args["after"]);
 		}
