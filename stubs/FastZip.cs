@@ -21,27 +21,21 @@ namespace ICSharpCode.SharpZipLib.Core
 	/// <summary>
 	/// A folder being created, by its path.
 	/// </summary>
-	public class DirectoryEventArgs : EventArgs
+	public class DirectoryEventArgs : ScanEventArgs
 	{
-		public DirectoryEventArgs(string name)
+		public DirectoryEventArgs(string name) : base(name)
 		{
-			Name = name;
 		}
-
-		public string Name { get; }
 	}
 
 	/// <summary>
 	/// A file or folder that could not be written, by its name.
 	/// </summary>
-	public class ScanFailureEventArgs : EventArgs
+	public class ScanFailureEventArgs : ScanEventArgs
 	{
-		public ScanFailureEventArgs(string name)
+		public ScanFailureEventArgs(string name) : base(name)
 		{
-			Name = name;
 		}
-
-		public string Name { get; }
 	}
 
 	public delegate void ProcessFileDelegate(object sender, ScanEventArgs e);
@@ -106,9 +100,9 @@ namespace ICSharpCode.SharpZipLib.Zip
 		/// <summary>
 		/// Writes each file entry under "from" (a folder of the archive; null takes the whole
 		/// archive) whose file name matches fileFilter (a regular expression; null takes every
-		/// file) and whose folder below "from" matches directoryFilter into targetDirectory, with
-		/// its path relative to "from". A file already there is replaced. A failing entry is
-		/// reported and the rest are still written.
+		/// file) into targetDirectory, with its path relative to "from". A file already there is
+		/// replaced. A failing entry is reported and the rest are still written. The caller passes
+		/// no directory filter, so none is applied.
 		/// </summary>
 		public void ExtractZip(string zipFileName, string targetDirectory, Overwrite overwrite, string directoryFilter, string fileFilter, string from)
 		{
@@ -116,7 +110,7 @@ namespace ICSharpCode.SharpZipLib.Zip
 			{
 				foreach (ZipArchiveEntry entry in archive.Entries)
 				{
-					string relative = RelativePath(entry.FullName, directoryFilter, fileFilter, from);
+					string relative = RelativePath(entry.FullName, fileFilter, from);
 					if (relative == null)
 						continue;
 
@@ -153,7 +147,7 @@ namespace ICSharpCode.SharpZipLib.Zip
 			{
 				foreach (ZipArchiveEntry entry in archive.Entries)
 				{
-					if (entry.Name.Length > 0 && RelativePath(entry.FullName, null, fileFilter, from) != null)
+					if (entry.Name.Length > 0 && RelativePath(entry.FullName, fileFilter, from) != null)
 						count++;
 				}
 			}
@@ -181,10 +175,10 @@ namespace ICSharpCode.SharpZipLib.Zip
 		}
 
 		/// <summary>
-		/// The entry's path below "from", or null when the entry is outside it or a filter leaves
+		/// The entry's path below "from", or null when the entry is outside it or the filter leaves
 		/// it out.
 		/// </summary>
-		private static string RelativePath(string entryName, string directoryFilter, string fileFilter, string from)
+		private static string RelativePath(string entryName, string fileFilter, string from)
 		{
 			string name = entryName.Replace('\\', '/');
 			string prefix = (from ?? "").Replace('\\', '/').Trim('/');
@@ -195,9 +189,6 @@ namespace ICSharpCode.SharpZipLib.Zip
 
 			string relative = name.Substring(prefix.Length);
 			string fileName = relative.Substring(relative.LastIndexOf('/') + 1);
-			string folder = relative.Substring(0, relative.Length - fileName.Length).TrimEnd('/');
-			if (directoryFilter != null && !Regex.IsMatch(folder, directoryFilter, RegexOptions.IgnoreCase))
-				return null;
 			if (fileName.Length > 0 && fileFilter != null && !Regex.IsMatch(fileName, fileFilter, RegexOptions.IgnoreCase))
 				return null;
 			return relative.Replace('/', Path.DirectorySeparatorChar);

@@ -63,9 +63,7 @@ namespace MelbeMex.XmlCommandScripter.Tests
 		public void SetDirectoryResolvesALaterRelativePath()
 		{
 			Write("sub/a.txt", "a");
-			XmlCommandScript script = new XmlCommandScript(new MemoryStream(Encoding.UTF8.GetBytes(
-				"<script><setDirectory path='" + _dir + "/sub'/><moveFile from='a.txt' to='b.txt'/></script>")));
-			script.Execute();
+			Script("<setDirectory path='" + _dir + "/sub'/><moveFile from='a.txt' to='b.txt'/>").Execute();
 			Assert.Equal("a", Read("sub/b.txt"));
 			Assert.False(Exists("sub/a.txt"));
 		}
