@@ -46,6 +46,21 @@ namespace OpenNETCF.Win32
 		}
 
 		/// <summary>
+		/// Opens the subkey, or gives null when there is none.
+		/// </summary>
+		public RegistryKey OpenSubKey(string name)
+		{
+			return Find(name, false);
+		}
+
+		/// <summary>
+		/// Nothing is held open by a key kept in memory.
+		/// </summary>
+		public void Close()
+		{
+		}
+
+		/// <summary>
 		/// Removes the subkey and all under it.
 		/// </summary>
 		public void DeleteSubKeyTree(string subkey)
@@ -62,12 +77,12 @@ namespace OpenNETCF.Win32
 		}
 
 		/// <summary>
-		/// The value stored under the name, or null when there is none.
+		/// The value stored under the name, or the default when there is none.
 		/// </summary>
-		public object GetValue(string name)
+		public object GetValue(string name, object defaultValue = null)
 		{
 			object value;
-			return _values.TryGetValue(name, out value) ? value : null;
+			return _values.TryGetValue(name, out value) ? value : defaultValue;
 		}
 
 		/// <summary>

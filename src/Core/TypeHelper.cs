@@ -52,7 +52,7 @@ namespace MelbeMex.Core
 				{
 					// Now That the DLL name is known, we can use the build-in function, which uses the CLR
 					// to load DLLs
-					Assembly	assembly	= Assembly.LoadFrom(location + parts[1] + ".dll");
+					Assembly	assembly	= Assembly.LoadFrom(location + parts[1].Trim() + ".dll");
 					// A type that is absent from a loaded DLL returns null without firing
 					// UnableToLoadType.
 					if (assembly != null)
@@ -60,9 +60,12 @@ namespace MelbeMex.Core
 				}
 				catch (Exception)
 				{
-					// Allow user code to attempt to load the types.
+					// Allow user code to attempt to load the types, then look the type up again.
 					if (UnableToLoadType != null)
+					{
 						UnableToLoadType(typeName);
+						type	= Type.GetType(typeName);
+					}
 				}
 			} 
 			else

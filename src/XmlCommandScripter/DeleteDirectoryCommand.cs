@@ -16,10 +16,11 @@ namespace MelbeMex.XmlCommandScripter {
 			string path = Path;
 			raiseScriptEvent("Deleting Folder '{0}'", path);
 			RecursiveFileOperation fileOp = new RecursiveFileOperation();
-			// This runs even in trial mode, so a trial still clears read-only flags.
-			fileOp.Perform(path, "*.*", true,  new RecursiveFileOperation.FileEvent(MakeReadWrite));
 			if (!Trial)
+			{
+				fileOp.Perform(path, "*.*", true,  new RecursiveFileOperation.FileEvent(MakeReadWrite));
 				Directory.Delete(path, true);
+			}
 		}
 
 		protected override int processEstimateItemsToDo()

@@ -6,7 +6,8 @@ namespace MelbeMex.XmlCommandScripter
 	using OpenNETCF.Win32;
 
 	/// <summary>
-	/// Applies remove, add and read children to the registry. Other child names are skipped.
+	/// Applies remove and add children to the registry, and reads values into the script's Args
+	/// with read children. Other child names are skipped.
 	/// </summary>
 	public class RegistryCommand : XmlScriptableCommand
 	{
@@ -40,12 +41,12 @@ namespace MelbeMex.XmlCommandScripter
 						key = att.Value;
 
 					// A missing key aborts the whole command, unlike task errors, which are
-					// swallowed below.
+					// swallowed below unless failOnError is set.
 					if (key == null)
 						throw new XmlScriptableCommandParameterException("key");
 
-					// Any error in a single task is discarded so that the following tasks still
-					// run, even with failOnError set.
+					// Without failOnError, an error in a single task is discarded so that the
+					// following tasks still run.
 					try
 					{
 						task.Initialise(key);
@@ -53,6 +54,8 @@ namespace MelbeMex.XmlCommandScripter
 					}
 					catch(Exception)
 					{
+						if (getAttribute("failOnError", false))
+							throw;
 					}
 				}
 			}
@@ -68,18 +71,16 @@ namespace MelbeMex.XmlCommandScripter
 			public RegistryTask() { }
 
 			/// <summary>
-			/// The text before the first backslash picks the hive. With no backslash, _sub stays
-			/// null and the hive defaults to HKEY_LOCAL_MACHINE. An unknown prefix also falls back
-			/// to HKEY_LOCAL_MACHINE, with the rest as the subkey.
+			/// The text before the first backslash picks the hive. A key that does not start with
+			/// a hive name is a subkey of HKEY_LOCAL_MACHINE. A hive name alone leaves _sub null.
 			/// </summary>
 			public virtual void Initialise(string key)
 			{
 				_fullKey = key;
 
 				// For example, "HKEY_CURRENT_USER\Software\X" gives hive CurrentUser and subkey
-				// "Software\X". "Software\X" gives HKEY_LOCAL_MACHINE with hive name "Software"
-				// and subkey "X".
-				string rootName = "HKEY_LOCAL_MACHINE";
+				// "Software\X". "Software\X" gives HKEY_LOCAL_MACHINE with subkey "Software\X".
+				string rootName = key;
 				int nameEnd = key.IndexOf("\\");
 				if (nameEnd != -1)
 				{
@@ -104,6 +105,7 @@ namespace MelbeMex.XmlCommandScripter
 						_root = Registry.ClassesRoot;
 						break;
 					default:
+						_sub = key;
 						break;
 				}
 			}
@@ -130,9 +132,10 @@ namespace MelbeMex.XmlCommandScripter
 
 			public override void Execute(RegistryCommand command, XmlNode node)
 			{
-				// Opens the key or creates it, even in trial mode. A null result skips all values.
-				RegistryKey key = _root.CreateSubKey(_sub, false);
-				if (key == null)
+				// Opens the key or creates it, but not in trial mode, where the values are only
+				// reported. A null result skips all values.
+				RegistryKey key = command.Trial ? null : _root.CreateSubKey(_sub, false);
+				if (key == null && !command.Trial)
 					return;
 
 				foreach(XmlNode valueNode in node.ChildNodes)
@@ -140,6 +143,8 @@ namespace MelbeMex.XmlCommandScripter
 					if ((valueNode.NodeType == XmlNodeType.Element && valueNode.Name == "set"))
 						setValueNode(command, valueNode, key);
 				}
+				if (key != null)
+					key.Close();
 			}
 
 
@@ -159,12 +164,10 @@ namespace MelbeMex.XmlCommandScripter
 					case RegistryValueKind.DWord:
 						o = ConvertToDWORD(valueNode.InnerText);
 						break;
-					case RegistryValueKind.ExpandString:
-					// ExpandString values are also read from child value elements, not from the
-					// node text.
 					case RegistryValueKind.MultiString:
 						o = ConvertToMulitString(valueNode);
 						break;
+					case RegistryValueKind.ExpandString:
 					default:
 						o = valueNode.InnerText;
 						break;
@@ -215,7 +218,9 @@ namespace MelbeMex.XmlCommandScripter
 
 
 		/// <summary>
-		/// This has the same body as AddKeyTask, so "read" also writes values from set children.
+		/// Reads the value named by each set child into the script's Args under that name, with
+		/// the child's text, taken by its kind, when there is no such value. Nothing is created
+		/// or written.
 		/// </summary>
 		private class ReadKeyTask : RegistryTask
 		{
@@ -223,7 +228,7 @@ namespace MelbeMex.XmlCommandScripter
 
 			public override void Execute(RegistryCommand command, XmlNode node)
 			{
-				RegistryKey key = _root.CreateSubKey(_sub, false);
+				RegistryKey key = _root.OpenSubKey(_sub);
 				if (key == null)
 					return;
 
@@ -232,6 +237,7 @@ namespace MelbeMex.XmlCommandScripter
 					if ((valueNode.NodeType == XmlNodeType.Element && valueNode.Name == "set"))
 						setValueNode(command, valueNode, key);
 				}
+				key.Close();
 			}
 
 
@@ -249,19 +255,18 @@ namespace MelbeMex.XmlCommandScripter
 					case RegistryValueKind.DWord:
 						o = ConvertToDWORD(valueNode.InnerText);
 						break;
-					case RegistryValueKind.ExpandString:
 					case RegistryValueKind.MultiString:
 						o = ConvertToMulitString(valueNode);
 						break;
+					case RegistryValueKind.ExpandString:
 					default:
 						o = valueNode.InnerText;
 						break;
 				}
 
-				command.raiseScriptEvent("Adding SubKey '{0}' Value '{1}'", _fullKey, name);
+				command.raiseScriptEvent("Reading SubKey '{0}' Value '{1}'", _fullKey, name);
 
-				if (!command.Trial)
-					key.SetValue(name, o, kind);
+				command._script.Args[name] = key.GetValue(name, o);
 			
 			}
 

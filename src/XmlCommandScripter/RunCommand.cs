@@ -40,6 +40,7 @@ namespace MelbeMex.XmlCommandScripter
 				if (wait)
 					process.WaitForExit();
 			}
+			process.Close();
 		}
 
 		/// <summary>

@@ -11,15 +11,14 @@ namespace MelbeMex.XmlCommandScripter
 
 		protected override void processExecute()
 		{
-			// The path is stored as written, not resolved, so a relative value is combined with
-			// the directory later in ResolvePath.
+			// A relative path is resolved against the current directory before it is stored.
 			string	path	= getAttribute("path", (string)null);
 
 			if (path == null)
 				throw new XmlScriptableCommandParameterException("path");
 
 			if (!Trial)
-				_script.SetDirectory(path);
+				_script.SetDirectory(resolvePath(path));
 
 			// Reported in trial runs too, although the directory is then left unchanged.
 			raiseScriptEvent ("Set Current Folder '{0}'", path);

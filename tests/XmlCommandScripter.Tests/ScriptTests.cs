@@ -62,10 +62,10 @@ namespace MelbeMex.XmlCommandScripter.Tests
 		[Fact]
 		public void SetDirectoryResolvesALaterRelativePath()
 		{
-			Write("sub/a.txt", "a");
-			Script("<setDirectory path='" + _dir + "/sub'/><moveFile from='a.txt' to='b.txt'/>").Execute();
-			Assert.Equal("a", Read("sub/b.txt"));
-			Assert.False(Exists("sub/a.txt"));
+			Write("sub/deeper/a.txt", "a");
+			Script("<setDirectory path='" + _dir + "/sub'/><setDirectory path='deeper'/><moveFile from='a.txt' to='b.txt'/>").Execute();
+			Assert.Equal("a", Read("sub/deeper/b.txt"));
+			Assert.False(Exists("sub/deeper/a.txt"));
 		}
 
 		[Fact]
@@ -95,10 +95,11 @@ namespace MelbeMex.XmlCommandScripter.Tests
 			XmlCommandScript script = Script(
 				"<import name='move' type='MelbeMex.XmlCommandScripter.MoveFileCommand'/>" +
 				"<import name='shift' type='MelbeMex.XmlCommandScripter.MoveFileCommand,XmlCommandScripter' path='%lib%'/>" +
-				"<move from='a.txt' to='b.txt'/><shift from='b.txt' to='c.txt'/>");
+				"<import name='push' type='MelbeMex.XmlCommandScripter.MoveFileCommand, XmlCommandScripter' path='%lib%' failOnError='true'/>" +
+				"<move from='a.txt' to='b.txt'/><shift from='b.txt' to='c.txt'/><push from='c.txt' to='d.txt'/>");
 			script.Args["lib"] = Path.GetDirectoryName(typeof(XmlCommandScript).Assembly.Location) + "/";
 			script.Execute();
-			Assert.Equal("a", Read("c.txt"));
+			Assert.Equal("a", Read("d.txt"));
 		}
 
 		[Fact]
@@ -155,17 +156,29 @@ namespace MelbeMex.XmlCommandScripter.Tests
 		}
 
 		[Fact]
-		public void RegistryAddsValuesOfEachKindThenRemovesTheKey()
+		public void RegistryAddsValuesOfEachKindReadsThemThenRemovesTheKey()
 		{
 			Script(
 				"<registry failOnError='true'><add key='HKEY_CURRENT_USER\\Software\\XcsTest'>" +
-				"<set name='s'>text</set><set name='d' kind='dWord'>1F</set><set name='b' kind='binary'>0A,FF</set>" +
-				"<set name='m' kind='multiString'><value>x</value><value>y</value></set></add></registry>").Execute();
+				"<set name='s'>text</set><set name='e' kind='expandString'>a;b</set><set name='d' kind='dWord'>1F</set><set name='b' kind='binary'>0A,FF</set>" +
+				"<set name='m' kind='multiString'><value>x</value><value>y</value></set></add>" +
+				"<add key='Software\\XcsTest'><set name='s'>lm</set></add></registry>").Execute();
 			RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\XcsTest", false);
 			Assert.Equal("text", key.GetValue("s"));
+			Assert.Equal("a;b", key.GetValue("e"));
+			Assert.Equal("lm", Registry.LocalMachine.OpenSubKey("Software\\XcsTest").GetValue("s"));
 			Assert.Equal(31, key.GetValue("d"));
 			Assert.Equal(new byte[] { 10, 255 }, key.GetValue("b"));
 			Assert.Equal(new[] { "x", "y" }, key.GetValue("m"));
+
+			XmlCommandScript script = Script(
+				"<registry><read key='HKEY_CURRENT_USER\\Software\\XcsTest'><set name='s'/><set name='n'>none</set></read>" +
+				"<read key='HKEY_CURRENT_USER\\Software\\XcsMissing'><set name='x'/></read></registry>");
+			script.Execute();
+			Assert.Equal("text", script.Args["s"]);
+			Assert.Equal("none", script.Args["n"]);
+			Assert.Null(key.GetValue("n"));
+			Assert.Null(Registry.CurrentUser.OpenSubKey("Software\\XcsMissing"));
 
 			Script("<registry><remove key='HKEY_CURRENT_USER\\Software\\XcsTest'/></registry>").Execute();
 			Assert.Null(Registry.CurrentUser.CreateSubKey("Software\\XcsTest", false).GetValue("s"));
@@ -178,6 +191,7 @@ namespace MelbeMex.XmlCommandScripter.Tests
 			Assert.Contains("nothing", unknown.Message);
 			XmlCommandScriptException missing = Assert.Throws<XmlCommandScriptException>(() => Script("<moveFile from='a.txt'/>").Execute());
 			Assert.IsType<XmlScriptableCommandParameterException>(missing.InnerException);
+			Assert.Throws<XmlCommandScriptException>(() => Script("<registry failOnError='true'><add key='HKEY_CURRENT_USER\\Software\\XcsBad'><set name='d' kind='dWord'>zz</set></add></registry>").Execute());
 
 			XmlCommandScript script = Script("<import name='x' type='No.Such.Command'/><moveFile from='missing.txt' to='b.txt' failOnError='false'/><set name='after' value='ran'/>");
 			script.Execute();
