@@ -133,7 +133,7 @@ namespace MelbeMex.XmlCommandScripter
 			public override void Execute(RegistryCommand command, XmlNode node)
 			{
 				// Opens the key or creates it, but not in trial mode, where the values are only
-				// reported. A null result skips all values.
+				// reported. Outside trial mode, a null result skips all values.
 				RegistryKey key = command.Trial ? null : _root.CreateSubKey(_sub, false);
 				if (key == null && !command.Trial)
 					return;
