@@ -165,7 +165,7 @@ namespace MelbeMex.XmlCommandScripter
 						o = ConvertToDWORD(valueNode.InnerText);
 						break;
 					case RegistryValueKind.MultiString:
-						o = ConvertToMulitString(valueNode);
+						o = ConvertToMultiString(valueNode);
 						break;
 					case RegistryValueKind.ExpandString:
 					default:
@@ -180,7 +180,7 @@ namespace MelbeMex.XmlCommandScripter
 			
 			}
 
-			private object ConvertToMulitString(XmlNode node)
+			private object ConvertToMultiString(XmlNode node)
 			{
 				System.Collections.ArrayList al = new System.Collections.ArrayList();
 				foreach(XmlNode e in node.ChildNodes)
@@ -256,7 +256,7 @@ namespace MelbeMex.XmlCommandScripter
 						o = ConvertToDWORD(valueNode.InnerText);
 						break;
 					case RegistryValueKind.MultiString:
-						o = ConvertToMulitString(valueNode);
+						o = ConvertToMultiString(valueNode);
 						break;
 					case RegistryValueKind.ExpandString:
 					default:
@@ -270,7 +270,7 @@ namespace MelbeMex.XmlCommandScripter
 			
 			}
 
-			private object ConvertToMulitString(XmlNode node)
+			private object ConvertToMultiString(XmlNode node)
 			{
 				System.Collections.ArrayList al = new System.Collections.ArrayList();
 				foreach(XmlNode e in node.ChildNodes)
