@@ -51,7 +51,7 @@ namespace MelbeMex.XmlCommandScripter
 		/// <summary>
 		/// Arguments for the command line
 		/// </summary>
-		private string	Args			{ get { return (getAttribute("args", (string) null));					}	}
+		private string	Args			{ get { return (getAttribute("args", null));					}	}
 
 		/// <summary>
 		/// The path to the command or file
@@ -60,7 +60,7 @@ namespace MelbeMex.XmlCommandScripter
 		{ 
 			get 
 			{
-				string	path			= getAttribute("path", (string)null);
+				string	path			= getAttribute("path", null);
 				if (path == null)
 					throw new XmlScriptableCommandParameterException("path");
 				return resolvePath(path);

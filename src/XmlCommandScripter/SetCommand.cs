@@ -30,7 +30,7 @@ namespace MelbeMex.XmlCommandScripter
 			get 
 			{
 				// An absent attribute throws, but an empty one is accepted.
-				string	name			= getAttribute("name", (string)null);
+				string	name			= getAttribute("name", null);
 				if (name == null)
 					throw new XmlScriptableCommandParameterException("name");
 				return name;
@@ -46,7 +46,7 @@ namespace MelbeMex.XmlCommandScripter
 			{
 				// Stored as given; an empty value is allowed and only a missing attribute is
 				// rejected.
-				string	value			= getAttribute("value", (string)null);
+				string	value			= getAttribute("value", null);
 				if (value == null)
 					throw new XmlScriptableCommandParameterException("value");
 				return value;

@@ -12,7 +12,7 @@ namespace MelbeMex.XmlCommandScripter
 		protected override void processExecute()
 		{
 			// A relative path is resolved against the current directory before it is stored.
-			string	path	= getAttribute("path", (string)null);
+			string	path	= getAttribute("path", null);
 
 			if (path == null)
 				throw new XmlScriptableCommandParameterException("path");
