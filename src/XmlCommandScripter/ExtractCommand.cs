@@ -54,9 +54,7 @@ namespace MelbeMex.XmlCommandScripter
 		{
 			get
 			{
-				string from = getAttribute("from", null);
-				if (from == null) return null; 
-				return from;
+				return getAttribute("from", null);
 			}
 		}
 
@@ -101,7 +99,7 @@ namespace MelbeMex.XmlCommandScripter
 			if (File.Exists(e.Name))
 				FileHelper.MakeReadWrite(e.Name);
 		}
-		private void ProcessDirectory(object Sender, DirectoryEventArgs e)
+		private void ProcessDirectory(object sender, DirectoryEventArgs e)
 		{
 			raiseScriptEvent("Extracting Directory '{0}'", e.Name);
 		}
