@@ -236,19 +236,19 @@ namespace MelbeMex.XmlCommandScripter
 				if (type == null)
 					throw new XmlCommandScriptException (string.Format("Unrecognised Command {0}", commandNode.Name));
 
-				XmlScriptableCommand script	= (XmlScriptableCommand) Activator.CreateInstance(type);
-				script.Initialise (this, commandNode);
-				script.OnScriptEvent	+= new ScriptCommandEvent(command_OnScriptEvent);
+				XmlScriptableCommand command	= (XmlScriptableCommand) Activator.CreateInstance(type);
+				command.Initialise (this, commandNode);
+				command.OnScriptEvent	+= new ScriptCommandEvent(command_OnScriptEvent);
 				
 				// Get a value that determines how many command parts there are.  This is done to allow the progress to be animated
 				// a bit smoother for lengthly commands where lots of parts are being done.
-				_commandPartsToDo	= script.EstimateItemsToDo();
+				_commandPartsToDo	= command.EstimateItemsToDo();
 				// Reset for each command, so a nested command restarts the part count of its
 				// parent.
 				_commandPartsDone	= 0;
 
 				// Child nodes returned by a command are run before it is counted as done.
-				XmlNodeList	childNodes	= script.Execute();
+				XmlNodeList	childNodes	= command.Execute();
 				if (childNodes != null)
 					processNodes(childNodes);
 				
@@ -257,7 +257,7 @@ namespace MelbeMex.XmlCommandScripter
 				_commandsDone++;
 				
 				if (OnScriptEvent != null)
-					OnScriptEvent(this, script, "", (_commandsDone * 100) / _commandsToDo);
+					OnScriptEvent(this, command, "", (_commandsDone * 100) / _commandsToDo);
 			}
 			else
 				_commandsDone++;
